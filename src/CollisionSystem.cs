@@ -83,7 +83,7 @@ public class CollisionSystem : MonoBehaviour{
                 Player player2 = players[j];
                 // The player1 check is repeated here because player1 may have died against an
                 // earlier j in this same inner loop.
-                if(player2.isDead || !player1.IsDeadable() || !player2.IsDeadable()){
+                if(player2.isDead || player1.isDead || !player2.IsDeadable()){
                     continue;
                 }
 
@@ -105,7 +105,7 @@ public class CollisionSystem : MonoBehaviour{
                         GUiManager.instance.KillNotification(player1.name, false);
                         XpManager.instance.AddKill();
                     } else if(player1.IsPlayer()){
-                        GUiManager.instance.KillNotification(player1.name, true);
+                        GUiManager.instance.KillNotification(player2.name, true);
                     }
                 }
 
@@ -184,10 +184,10 @@ public class CollisionSystem : MonoBehaviour{
                                 player.EarnExp(0.15f);
 
                                 PoolManager.instance.AddDeadMassesToPool(evObj.gameobject);
-                                // Removing from the bucket lets the loop index skip the next
-                                // element in that bucket for this frame.
+                                // After removing from the bucket, e is stepped back so the next
+                                // element in that bucket is not skipped.
                                 deadMasess.Remove(evObj);
-                                map[(int)y_*resolution + (int)x_].Remove(evObj);
+                                map[(int)y_*resolution + (int)x_].Remove(evObj); e--;
 
                             } else {
                                 player.EarnExp(0.4f);
@@ -240,7 +240,7 @@ public class CollisionSystem : MonoBehaviour{
 
                                 PoolManager.instance.AddDeadMassesToPool(evObj.gameobject);
                                 deadMasess.Remove(evObj);
-                                map[(int)y_*resolution + (int)x_].Remove(evObj);
+                                map[(int)y_*resolution + (int)x_].Remove(evObj); e--;
 
                             } else {
                                 player.EarnExp(0.4f);

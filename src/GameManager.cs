@@ -182,8 +182,8 @@ public class GameManager : MonoBehaviour {
         trailInstance.GetComponent<SpriteRenderer>().sprite = enemy.skin.topuz;
 
         enemy.line = newEnemyGo.GetComponent<LineRenderer>();
-        enemy.line.material.color = enemy.sprite.color;
-        trailInstance.GetComponent<SpriteRenderer>().material.mainTexture = enemy.skin.line;
+        enemy.line.material.mainTexture = enemy.skin.line;
+        trailInstance.GetComponent<SpriteRenderer>().color = enemy.sprite.color;
         enemy.MyStart();
 
         if (Random.Range(0, 100) < 90)

@@ -60,6 +60,8 @@ public class InappController : MonoBehaviour, IStoreListener
 
         builder.AddProduct(pack6Consumable, ProductType.Consumable, new IDs(){ { pack6Consumable, GooglePlay.Name }, { pack6Consumable, AppleAppStore.Name } });
 
+        builder.AddProduct(kProductIDNonConsumable, ProductType.NonConsumable, new IDs(){ { kProductIDNonConsumable, GooglePlay.Name }, { kProductIDNonConsumable, AppleAppStore.Name } });
+
         // Kick off the remainder of the set-up with an asynchrounous call, passing the configuration 
         // and this class' instance. Expect a response either in OnInitialized or OnInitializeFailed.
         UnityPurchasing.Initialize(this, builder);
@@ -110,7 +112,7 @@ public class InappController : MonoBehaviour, IStoreListener
 
     public void BuyNonConsumable()
     {
-        
+        BuyProductID(kProductIDNonConsumable);
     }
 
 
@@ -284,6 +286,12 @@ public class InappController : MonoBehaviour, IStoreListener
            
             Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
             Items.coinCountPlayerHas += 56000;
+            Items.IsNoAds = true;
+        }
+
+        else if (String.Equals(args.purchasedProduct.definition.id, kProductIDNonConsumable, StringComparison.Ordinal))
+        {
+            Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
             Items.IsNoAds = true;
         }
 

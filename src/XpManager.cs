@@ -101,8 +101,8 @@ public class XpManager : MonoBehaviour
             return;
 
         earnedXP += (int)(playTime * 0.6f);
-        // This adds at most 0.2, which the int cast cuts to 0, so the term adds nothing.
-        earnedXP += (int)((_eatableCount * playTime) < 10 ? 0 : (playTime < 30 ? 0.1f : (playTime < 60 ? 0.15f : 0.2f)));
+        // Each item eaten adds 0, 0.1, 0.15 or 0.2 XP, more the longer the game lasted.
+        earnedXP += (int)(_eatableCount * (playTime < 10 ? 0 : (playTime < 30 ? 0.1f : (playTime < 60 ? 0.15f : 0.2f))));
         earnedXP += (_killCount * 5);
 
         // The base XP is always doubled; the rewarded ad in CalculateXPlevel doubles it again.
