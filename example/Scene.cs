@@ -49,7 +49,7 @@ public static class Scene
         ball.tag = "ball";
         Rigidbody2D ballBody = ball.AddComponent<Rigidbody2D>();
         ballBody.drag = 1;
-        ball.AddComponent<DistanceJoint2D>().distance = 2.81f;
+        ball.AddComponent<DistanceJoint2D>().distance = 4.5f;
         ball.AddComponent<SpriteRenderer>();
         ball.AddComponent<Animation>();
         ball.AddComponent<CircleCollider2D>();
