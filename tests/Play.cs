@@ -65,12 +65,17 @@ public abstract class Play : IDisposable
         player.mainRigidbody.velocity = Vector2.zero;
     }
 
-    /// <summary>Puts the victim's head on the killer's ball for one frame.</summary>
-    protected static void Hit(Player victim, Player killer)
+    /// <summary>Puts the victim's head on the killer's ball, its own ball away from the killer.</summary>
+    protected static void Place(Player victim, Player killer)
     {
         Vector2 at = killer.GetTrailPosition();
         Put(victim, at);
         victim.trailRigidbody.transform.position = at + (at - killer.Position).normalized * 3;
+    }
+
+    protected static void Hit(Player victim, Player killer)
+    {
+        Place(victim, killer);
         Engine.Frame();
     }
 
