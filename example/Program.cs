@@ -47,7 +47,7 @@ public static class Program
                 Point(target, words, output);
                 break;
             case "type":
-                target.GetComponent<InputField>().text = line.Trim().Substring(line.Trim().IndexOf(words[1]) + words[1].Length).Trim();
+                target.GetComponent<InputField>().text = string.Join(" ", words, 2, words.Length - 2);
                 break;
             case "show":
                 Show(output);

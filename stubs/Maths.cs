@@ -96,15 +96,12 @@ namespace UnityEngine
 
         public static Color white { get { return new Color(1, 1, 1); } }
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f); } }
-
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
         public const float Rad2Deg = 57.29578f;
-        public const float Deg2Rad = PI / 180f;
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }

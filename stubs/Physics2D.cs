@@ -40,14 +40,12 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        public Collider2D collider;
         public ContactPoint2D[] contacts;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public float distance;
     }
 
@@ -94,7 +92,7 @@ namespace UnityEngine
                 if (disc < 0) continue;
                 float t = -b - Mathf.Sqrt(disc);
                 if (t >= 0 && t <= distance && t < hit.distance)
-                    hit = new RaycastHit2D { collider = collider, point = origin + d * t, distance = t };
+                    hit = new RaycastHit2D { collider = collider, distance = t };
             }
             return hit;
         }
@@ -141,16 +139,16 @@ namespace UnityEngine
                     else if (touching.Add(key))
                     {
                         Vector2 point = ca + (cb - ca) * (ra / (ra + rb));
-                        Collide(a, b, point);
-                        Collide(b, a, point);
+                        Collide(a, point);
+                        Collide(b, point);
                     }
                 }
             }
         }
 
-        static void Collide(Collider2D self, Collider2D other, Vector2 point)
+        static void Collide(Collider2D self, Vector2 point)
         {
-            Collision2D collision = new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { point = point } } };
+            Collision2D collision = new Collision2D { contacts = new[] { new ContactPoint2D { point = point } } };
             foreach (Component component in self.gameObject.components.ToArray())
                 if (component is MonoBehaviour behaviour && behaviour.started && behaviour.enabled)
                     Engine.Send(behaviour, "OnCollisionEnter2D", collision);
