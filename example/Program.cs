@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -44,7 +45,7 @@ public static class Program
             case "down":
             case "drag":
             case "up":
-                Point(target, words, output);
+                Point(target, words);
                 break;
             case "type":
                 target.GetComponent<InputField>().text = string.Join(" ", words, 2, words.Length - 2);
@@ -73,9 +74,8 @@ public static class Program
             output.WriteLine("the " + methodName + " button is not shown");
             return;
         }
-        foreach (MonoBehaviour script in Engine.Components<MonoBehaviour>())
+        foreach (MonoBehaviour script in Scripts(target))
         {
-            if (script.gameObject != target) continue;
             foreach (MethodInfo method in script.GetType().GetMethods())
             {
                 ParameterInfo[] parameters = method.GetParameters();
@@ -89,18 +89,23 @@ public static class Program
         output.WriteLine("no method " + methodName + " on " + target.name);
     }
 
-    static void Point(GameObject target, string[] words, TextWriter output)
+    static void Point(GameObject target, string[] words)
     {
         PointerEventData data = new PointerEventData { position = target.transform.position };
         if (words.Length > 3)
             data.position += new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
-        foreach (MonoBehaviour script in Engine.Components<MonoBehaviour>())
+        foreach (MonoBehaviour script in Scripts(target))
         {
-            if (script.gameObject != target) continue;
             if (words[0] == "down" && script is IPointerDownHandler down) down.OnPointerDown(data);
             if (words[0] == "drag" && script is IDragHandler drag) drag.OnDrag(data);
             if (words[0] == "up" && script is IPointerUpHandler up) up.OnPointerUp(data);
         }
+    }
+
+    static IEnumerable<MonoBehaviour> Scripts(GameObject target)
+    {
+        foreach (MonoBehaviour script in Engine.Components<MonoBehaviour>())
+            if (script.gameObject == target) yield return script;
     }
 
     /// <summary>What the screen shows: the active texts (world labels only within the camera's

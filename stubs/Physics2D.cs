@@ -122,14 +122,16 @@ namespace UnityEngine
                 body.velocity -= n * Vector2.Dot(body.velocity - joint.connectedBody.velocity, n);
             }
 
+            bool[] moves = new bool[colliders.Count];
+            for (int i = 0; i < colliders.Count; i++) moves[i] = colliders[i].GetComponent<Rigidbody2D>() != null;
             for (int i = 0; i < colliders.Count; i++)
             {
+                if (!moves[i]) continue;
                 CircleCollider2D a = colliders[i];
-                if (a.GetComponent<Rigidbody2D>() == null) continue;
                 for (int j = 0; j < colliders.Count; j++)
                 {
                     CircleCollider2D b = colliders[j];
-                    if (j == i || (j < i && b.GetComponent<Rigidbody2D>() != null)) continue;
+                    if (j == i || (j < i && moves[j])) continue;
                     var key = (Math.Min(a.id, b.id), Math.Max(a.id, b.id));
                     bool on = a.enabled && b.enabled && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy;
                     Vector2 ca = a.transform.position, cb = b.transform.position;

@@ -196,10 +196,10 @@ public class JobTests : Play
         Launch();
         Do("click SkinShop SetActive true", "click premium/1 Buy");
         Assert.Equal("0", Text("Coins"));
-        Assert.Equal("premium1 car", Do("show").Split('\n')[1].Substring(15).Trim());
+        Assert.Contains("selected skin: premium1 car", Do("show"));
         Do("click premium/2 Buy");
         Assert.True(Shown("CoinBuyPanel"));
-        Assert.Equal(50, Items.coinCountPlayerHas + 50);
+        Assert.Equal(0, Items.coinCountPlayerHas);
         Do("click premium/1 Cancel");
         Assert.Same(SkinManager.instance.defaultSkin, SkinManager.instance.selectedSkin);
         Do("click premium/1 Select");
