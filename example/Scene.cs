@@ -108,7 +108,7 @@ public static class Scene
         gui.nextXpLevelText = Label("XpLimit", xpBar);
         gui.currentXpLevelText = Label("XpLevel", xpBar);
         gui.currentInterXpProgresImage = Add<Image>("XpFill", xpBar);
-        gui.killNotifBg = Add("KillNotice", inGame, false);
+        gui.killNotifBg = Add("KillNotice", canvas, false);
         gui.killNotif = Label("KillNoticeText", gui.killNotifBg);
         gui.coinBuyPanel = coinBuyPanel;
         gui.selectedSkinImageOnMenu = Add<Image>("SelectedSkin", menu);

@@ -144,6 +144,7 @@ public class JobTests : Play
         Hit(Me, killer);
         Assert.Equal(GameState.GameOver, Game.gameState);
         Assert.Equal("You deleted by \n" + killer.name, Text("KillNoticeText"));
+        Assert.True(Shown("KillNotice"));
     }
 
     [Fact]
