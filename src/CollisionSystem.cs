@@ -192,9 +192,11 @@ public class CollisionSystem : MonoBehaviour{
                             } else {
                                 player.EarnExp(0.4f);
 
-                                // Food is never destroyed. It respawns elsewhere, and its bucket
-                                // is corrected on the next GameObjUpdate.
+                                // Food is never destroyed. It respawns elsewhere and moves to the
+                                // bucket of its new cell, so e is stepped back here too.
                                 evObj.position = new Vector2(UnityEngine.Random.Range(1, resolution - 1), UnityEngine.Random.Range(1, resolution - 1));
+                                ev_obj.RemoveAt(e); e--;
+                                map[(int)evObj.position.y*resolution + (int)evObj.position.x].Add(evObj);
                             }
                         }
                     }
@@ -246,6 +248,8 @@ public class CollisionSystem : MonoBehaviour{
                                 player.EarnExp(0.4f);
 
                                 evObj.position = new Vector2(UnityEngine.Random.Range(1, resolution - 1), UnityEngine.Random.Range(1, resolution - 1));
+                                ev_obj.RemoveAt(e); e--;
+                                map[(int)evObj.position.y*resolution + (int)evObj.position.x].Add(evObj);
                             }
                         }
                     }
@@ -256,7 +260,7 @@ public class CollisionSystem : MonoBehaviour{
 
     /// <summary>
     /// A linear scan over all dead mass with no grid lookup. A hit removes the item from deadMasess
-    /// only, not from the map bucket.
+    /// and from its map bucket.
     /// </summary>
     public void CheckPlayerDeadMassCollisions(List<Player> players){
 
@@ -288,6 +292,8 @@ public class CollisionSystem : MonoBehaviour{
                     otherEarned = true;
                     player.EarnExp(0.15f);
                     PoolManager.instance.AddDeadMassesToPool(deadMass.gameobject);
+                    map[(int)Mathf.Clamp(deadMass.position.y, 0, resolution - 1)*resolution
+                        + (int)Mathf.Clamp(deadMass.position.x, 0, resolution - 1)].Remove(deadMass);
                     // After RemoveAt, j is stepped back so the element that shifts into slot j is
                     // not skipped.
                     deadMasess.RemoveAt(j); j--;
@@ -306,6 +312,8 @@ public class CollisionSystem : MonoBehaviour{
                 if(di_p_x*di_p_x + di_p_y*di_p_y < distance*distance){
                     player.EarnExp(0.15f);
                     PoolManager.instance.AddDeadMassesToPool(deadMass.gameobject);
+                    map[(int)Mathf.Clamp(deadMass.position.y, 0, resolution - 1)*resolution
+                        + (int)Mathf.Clamp(deadMass.position.x, 0, resolution - 1)].Remove(deadMass);
                     deadMasess.RemoveAt(j); j--;
                 }
             }
@@ -346,7 +354,9 @@ public class CollisionSystem : MonoBehaviour{
                 if(di_p_x*di_p_x + di_p_y*di_p_y < distance*distance){
                     otherEarned = true;
                     player.EarnExp(0.4f);
+                    map[(int)eatable.position.y*resolution + (int)eatable.position.x].Remove(eatable);
                     eatable.position = new Vector2(UnityEngine.Random.Range(1, resolution - 1), UnityEngine.Random.Range(1, resolution - 1));
+                    map[(int)eatable.position.y*resolution + (int)eatable.position.x].Add(eatable);
                 }
 
                 if(otherEarned){
@@ -359,7 +369,9 @@ public class CollisionSystem : MonoBehaviour{
                 distance = (player.trailScale + eatable.scale)/2;
                 if(di_p_x*di_p_x + di_p_y*di_p_y < distance*distance){
                     player.EarnExp(0.4f);
+                    map[(int)eatable.position.y*resolution + (int)eatable.position.x].Remove(eatable);
                     eatable.position = new Vector2(UnityEngine.Random.Range(1, resolution - 1), UnityEngine.Random.Range(1, resolution - 1));
+                    map[(int)eatable.position.y*resolution + (int)eatable.position.x].Add(eatable);
                 }
             }
         }

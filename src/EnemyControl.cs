@@ -51,11 +51,11 @@ public class EnemyControl : Player
 
     private void SetRotation(){
         
-        Vector2 dif = new Vector2(inputVectorForMove.x - Position.x, inputVectorForMove.y - Position.y);
-        TargetForward = Mathf.Atan2(dif.y, dif.x) * Mathf.Rad2Deg;
+        Vector2 dif = new Vector2(inputVectorForMove.x, inputVectorForMove.y);
+        TargetForward = Mathf.Atan2(dif.y, dif.x) * Mathf.Rad2Deg - 90;
 
-        // These branches replace the atan2 result whenever neither component is zero, and measure
-        // the angle from the up axis instead.
+        // These branches replace the atan2 result whenever neither component is zero. Both measure
+        // the angle from the up axis, as the player's car does.
         if (inputVectorForMove.x > 0 && inputVectorForMove.y > 0) {
             TargetForward = 360 - Vector2.Angle(new Vector2(0f,1f), inputVectorForMove);
         }

@@ -238,6 +238,9 @@ public class GameManager : MonoBehaviour {
         myPlayer.spring.transform.position = new Vector3(-1000, 1000, 1000);
         myPlayer.line.enabled = false;
         myPlayer.nameTxt.text = string.Empty;
+        Destroy(myPlayer.headTransform.gameObject);
+        Destroy(myPlayer.spring.gameObject);
+        Destroy(myPlayer.nameTxt.gameObject);
         if (Items.bestScore < myPlayer.score)
         {
             guiManager.higheScoreEndGameTxt.text = myPlayer.score.ToString();

@@ -54,7 +54,7 @@ public class LeaderboardManager : MonoBehaviour
 
         sb = new StringBuilder();
 
-        // Starts the rank at last place until the first refresh finds the player in the top five.
+        // Starts the rank at last place until the first refresh finds the player's place.
         playerRank = GameManager.enemyCount + 1;
     }
 
@@ -92,16 +92,15 @@ public class LeaderboardManager : MonoBehaviour
             }
 
             playerList.Sort();
+            playerRank = playerList.FindIndex(p => p.isPlayer) + 1;
 
-            // Shows exactly five rows, so at least five entries must exist. playerRank only
-            // changes while the player is in the top five and otherwise keeps its last value.
+            // Shows exactly five rows, so at least five entries must exist.
             for(int i = 0; i < 5; i++)
             {
                 if (playerList[i].isPlayer)
                 {
                     // The local player's row is tinted and shows no score.
                     sb.AppendLine("<color=#DE4D4EFF>"+ playerList[i].username + "</color>");
-                    playerRank = i + 1;
                 }
                 else
                 {

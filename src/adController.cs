@@ -37,12 +37,12 @@ public class adController : MonoBehaviour
         timeCheckStart(startGameDelayTime);
 
         // Every result, complete or not, turns the video button back on; only a complete view
-        // grants the reward.
+        // grants the reward, and then the button stays on only if another video is loaded.
         HZIncentivizedAd.AdDisplayListener listener = delegate (string adState, string adTag) {
             if (adState.Equals("incentivized_result_complete"))
             {
-                onIncentivizedAdSuccess();
                 GameManager.instance.guiManager.SetVideoButton(true);
+                onIncentivizedAdSuccess();
             }
             if (adState.Equals("incentivized_result_incomplete"))
             {

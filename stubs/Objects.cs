@@ -1,6 +1,6 @@
 // Stand-in for Unity's object model (UnityEngine): Object, GameObject, Component, Behaviour,
-// MonoBehaviour, Transform and RectTransform, with Instantiate's copy. No hierarchy maths: a
-// transform's position is its own. Engine.cs runs the player loop that these take part in.
+// MonoBehaviour, Transform and RectTransform, with Instantiate's copy and Destroy. No hierarchy
+// maths: a transform's position is its own. Engine.cs runs the player loop that these take part in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +22,11 @@ namespace UnityEngine
             Component component = copy as Component;
             (component != null ? component.transform : (copy as GameObject).transform).position = position;
             return copy;
+        }
+
+        public static void Destroy(Object obj)
+        {
+            Engine.destroyed.Add((GameObject)obj);
         }
 
         public override string ToString() { return name; }

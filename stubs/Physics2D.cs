@@ -55,6 +55,7 @@ namespace UnityEngine
         static List<DistanceJoint2D> joints = new List<DistanceJoint2D>();
         static List<CircleCollider2D> colliders = new List<CircleCollider2D>();
         static HashSet<(int, int)> touching = new HashSet<(int, int)>();
+        static int nextId;
 
         internal static void Reset()
         {
@@ -62,6 +63,7 @@ namespace UnityEngine
             joints.Clear();
             colliders.Clear();
             touching.Clear();
+            nextId = 0;
         }
 
         internal static void Register(Component component)
@@ -70,9 +72,16 @@ namespace UnityEngine
             if (component is DistanceJoint2D joint) joints.Add(joint);
             if (component is CircleCollider2D collider)
             {
-                collider.id = colliders.Count;
+                collider.id = nextId++;
                 colliders.Add(collider);
             }
+        }
+
+        internal static void Unregister(Component component)
+        {
+            bodies.Remove(component as Rigidbody2D);
+            joints.Remove(component as DistanceJoint2D);
+            colliders.Remove(component as CircleCollider2D);
         }
 
         /// <summary>Returns the nearest collider the ray crosses, skipping those that hold the origin.</summary>

@@ -111,6 +111,9 @@ public class JobTests : Play
         Me.trailRigidbody.transform.position = food2;
         Engine.Frame();
         Assert.Equal(0.8f, Me.earnedMass, 3);
+        foreach (GameObj eaten in new[] { food, CollisionSystem.instance.eatables[1] })
+            Assert.Equal(new[] { (int)eaten.position.y * 100 + (int)eaten.position.x },
+                Enumerable.Range(0, 10000).Where(i => CollisionSystem.instance.map[i].Contains(eaten)));
         CollisionSystem.instance.AddNewlyCreatedMass(Me.Position, Vector2.zero, 1);
         Engine.Frame();
         Assert.Equal(0.95f, Me.earnedMass, 3);
