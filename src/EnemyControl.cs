@@ -51,8 +51,7 @@ public class EnemyControl : Player
 
     private void SetRotation(){
         
-        Vector2 dif = new Vector2(inputVectorForMove.x, inputVectorForMove.y);
-        TargetForward = Mathf.Atan2(dif.y, dif.x) * Mathf.Rad2Deg - 90;
+        TargetForward = Mathf.Atan2(inputVectorForMove.y, inputVectorForMove.x) * Mathf.Rad2Deg - 90;
 
         // These branches replace the atan2 result whenever neither component is zero. Both measure
         // the angle from the up axis, as the player's car does.
@@ -230,10 +229,10 @@ public class EnemyControl : Player
         Vector3 attackPoint = Vector3.zero;
 
         nearObjects.Clear();
-        CollisionSystem.instance.GetNearObjects(new Vector2(Position.x, Position.y), nearObjects, 5);
+        CollisionSystem.instance.GetNearObjects(Position, nearObjects, 5);
         
         foreach(GameObj gobj in nearObjects){
-            Vector2 dif = new Vector2(gobj.position.x, gobj.position.y) - Position;
+            Vector2 dif = gobj.position - Position;
             float distance = dif.magnitude;
             if(distance < minDistance){
                 minDistance = distance;
@@ -242,7 +241,7 @@ public class EnemyControl : Player
         }
 
         if(nearEobj != null){
-            attackPoint = (Vector3)nearEobj.position - (Vector3)Position;
+            attackPoint = nearEobj.position - Position;
         } 
 
         if(attackPoint != Vector3.zero){
@@ -252,13 +251,7 @@ public class EnemyControl : Player
             // before deciding again.
             randomPointTime = UnityEngine.Random.Range(2f, 3.5f);
 
-            float minValx = -1;
-            float maxValx = 1;
-
-            float minValy = -1;
-            float maxValy = 1;
-
-            randomPoint = new Vector3(UnityEngine.Random.Range(minValx, maxValx), UnityEngine.Random.Range(minValy, maxValy));
+            randomPoint = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
             SetDirection(randomPoint.normalized);
         }
     }

@@ -67,7 +67,7 @@ public class GameManager : MonoBehaviour {
 
         gameState = GameState.InGame;
 
-        GameObject trailInstance = Instantiate(trailPrefab, (Vector3)myPlayer.Position + Random.onUnitSphere * 2, Quaternion.identity) as GameObject;
+        GameObject trailInstance = Instantiate(trailPrefab, (Vector3)myPlayer.Position + Random.onUnitSphere * 2, Quaternion.identity);
         myPlayer.trailRigidbody = trailInstance.GetComponent<Rigidbody2D>();
         trailInstance.GetComponent<DistanceJoint2D>().connectedBody = myPlayer.mainRigidbody;
         myPlayer.spring = trailInstance.GetComponent<DistanceJoint2D>();
@@ -175,7 +175,7 @@ public class GameManager : MonoBehaviour {
         enemy.nameTxt.transform.localScale = Vector3.one;
         enemy.nameTxt.text = enemy.name;
 
-        GameObject trailInstance = Instantiate(trailPrefab, (Vector3)enemy.Position + Random.onUnitSphere * 2, Quaternion.identity) as GameObject;
+        GameObject trailInstance = Instantiate(trailPrefab, (Vector3)enemy.Position + Random.onUnitSphere * 2, Quaternion.identity);
         enemy.trailRigidbody = trailInstance.GetComponent<Rigidbody2D>();
         trailInstance.GetComponent<DistanceJoint2D>().connectedBody = enemy.mainRigidbody;
         enemy.spring = trailInstance.GetComponent<DistanceJoint2D>();

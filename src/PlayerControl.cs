@@ -100,10 +100,9 @@ public class PlayerControl : Player
     {
         if (tied)
             return false;
-        Vector2 a1 = Position - (Vector2)trailRigidbody.transform.position;
         // The ball counts as caught once it lies within (bodyScale + trailScale)/1.7 of the head,
         // which is about 1.18 at starting size.
-        if (a1.magnitude < (bodyScale + trailScale)/1.7f)
+        if ((Position - (Vector2)trailRigidbody.transform.position).magnitude < (bodyScale + trailScale)/1.7f)
         {
             Debug.Log("geldi mi");
 

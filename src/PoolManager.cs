@@ -25,8 +25,7 @@ public class PoolManager : MonoBehaviour {
         {
             // Parks pooled objects far outside the 0..100 field so they stay out of sight while
             // idle.
-            GameObject go = Instantiate(deadmassPrefab, new Vector2(-1200f, -1000), Quaternion.identity) as GameObject;
-            deadMasses.Push(go);
+            deadMasses.Push(Instantiate(deadmassPrefab, new Vector2(-1200f, -1000), Quaternion.identity));
         }
     }
 	
@@ -34,13 +33,11 @@ public class PoolManager : MonoBehaviour {
     {
         if (deadMasses.Count > 0)
         {
-            GameObject go = deadMasses.Pop();
-            return go;
+            return deadMasses.Pop();
         }
         // If the pool runs dry, a new object is created; it joins the pool only if it is later
         // handed back.
-        GameObject go2 = Instantiate(deadmassPrefab, new Vector2(-1000f, -1000), Quaternion.identity) as GameObject;
-        return go2;
+        return Instantiate(deadmassPrefab, new Vector2(-1000f, -1000), Quaternion.identity);
     }
 
     public void AddDeadMassesToPool(GameObject go)

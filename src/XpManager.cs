@@ -178,6 +178,6 @@ public class XpManager : MonoBehaviour
         GameManager.instance.guiManager.nextXpLevelText.text = xpLevelLimits[Items.currentXpLevel].ToString();
         GameManager.instance.guiManager.currentXpLevelText.text = Items.currentXpLevel.ToString();
         GameManager.instance.guiManager.currentInterXpProgresImage.fillAmount = (float)Items.currentInterXp /
-            (float)xpLevelLimits[Items.currentXpLevel];
+            xpLevelLimits[Items.currentXpLevel];
     }
 }
