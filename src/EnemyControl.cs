@@ -56,16 +56,16 @@ public class EnemyControl : Player
         // These branches replace the atan2 result whenever neither component is zero. Both measure
         // the angle from the up axis, as the player's car does.
         if (inputVectorForMove.x > 0 && inputVectorForMove.y > 0) {
-            TargetForward = 360 - Vector2.Angle(new Vector2(0f,1f), inputVectorForMove);
+            TargetForward = 360 - Vector2.Angle(Vector2.up, inputVectorForMove);
         }
         else if (inputVectorForMove.x < 0 && inputVectorForMove.y > 0) {
-            TargetForward = Vector2.Angle(new Vector2(0f,1f), inputVectorForMove);
+            TargetForward = Vector2.Angle(Vector2.up, inputVectorForMove);
         }
         else if (inputVectorForMove.x > 0 && inputVectorForMove.y < 0) {
-            TargetForward = 360 - Vector2.Angle(new Vector2(0f,1f), inputVectorForMove);
+            TargetForward = 360 - Vector2.Angle(Vector2.up, inputVectorForMove);
         }
         else if (inputVectorForMove.x < 0 && inputVectorForMove.y < 0) {
-            TargetForward = Vector2.Angle(new Vector2(0f,1f), inputVectorForMove);
+            TargetForward = Vector2.Angle(Vector2.up, inputVectorForMove);
         }
     }
 

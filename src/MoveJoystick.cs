@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -44,8 +43,8 @@ public class MoveJoystick : MonoBehaviour , IPointerUpHandler , IDragHandler , I
             buttonKnob.position = pos;
             
             direction = vector2.normalized;
-            // 57.29578 converts radians to degrees, so a touch straight up gives 90.
-            angle = (float)Math.Atan2(direction.y , direction.x) * 57.29578f;
+            // Rad2Deg converts radians to degrees, so a touch straight up gives 90.
+            angle = Mathf.Atan2(direction.y , direction.x) * Mathf.Rad2Deg;
         }
     }
     
