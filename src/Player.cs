@@ -71,7 +71,7 @@ public class Player
         return mainRigidbody.gameObject.transform.position;
     }
 
-    public Vector2 GetTrainDirection()
+    public Vector2 GetTrailDirection()
     {
         return trailRigidbody.velocity;
     }
